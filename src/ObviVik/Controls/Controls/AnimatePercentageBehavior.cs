@@ -1,0 +1,36 @@
+using System;
+using Xamarin.Forms;
+
+namespace ObviVik.Controls.Controls
+{
+    public class AnimatePercentageBehavior : Behaviors.BehaviorBase<FillableCircleView>
+    {
+        private string _name = $"{nameof(AnimatePercentageBehavior)}-{Guid.NewGuid()}";
+
+        public static readonly BindableProperty PercentageProperty = BindableProperty.Create(
+            nameof(Percentage),
+            typeof(float),
+            typeof(AnimatePercentageBehavior),
+            default(float), 
+            BindingMode.TwoWay,
+            propertyChanged: OnPercentageChanged);
+
+        public float Percentage
+        {
+            get => (float)GetValue(PercentageProperty);
+            set => SetValue(PercentageProperty, value);
+        }
+
+        private void OnPercentageChanged(float value)
+        {
+            var animation = new Animation((x) => AssociatedObject.Percent = (float)x, 0, value, Easing.CubicInOut);
+            AssociatedObject.Animate(_name, animation, length: 2500);
+        }
+
+        private static void OnPercentageChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var v = (AnimatePercentageBehavior)bindable;
+            v.OnPercentageChanged((float)newValue);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace ObviVik.Controls.Controls
+{
+    public class EmptyView : StackLayout
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace HttpLibs.Exceptions
+{
+    public enum AuthErrorReason
+    {
+        InvalidCredentials,
+        ServerError
+    }
+}

@@ -1,0 +1,14 @@
+namespace HttpLibs.Rests
+{
+    public enum Method
+    {
+        GET,
+        POST,
+        PUT,
+        DELETE,
+        HEAD,
+        OPTIONS,
+        PATCH,
+        MERGE
+    }
+}

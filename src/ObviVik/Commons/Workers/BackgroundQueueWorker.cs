@@ -51,7 +51,11 @@ namespace ObviVik.Commons.Workers
                                 TWorkItem _;
                                 _waitingQueue.TryDequeue(out _);
                             }
-                            // if not success, we'll try again
+                            else
+                            {
+                                // not success: the item stays first and is tried again
+                                _semaphore.Release();
+                            }
                         }
                     }
                     catch (Exception ex)

@@ -1,0 +1,6 @@
+namespace ObviVik.Commons.Services
+{
+    public interface INavigationParameter
+    {
+    }
+}

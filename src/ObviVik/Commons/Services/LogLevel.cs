@@ -1,0 +1,11 @@
+namespace ObviVik.Commons.Services
+{
+    public enum LogLevel
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Critical
+    }
+}

@@ -68,6 +68,7 @@ namespace ObviVik.Controls
         protected virtual void ConfigureViews(HostBuilderContext context, IServiceCollection services)
         {
             services.AddTransient<ClassicPopup>();
+            services.AddTransient<YesNoPopup>();
             services.AddSingleton(s => new NavigationPage(Services.GetService<IFirstViewService>().FirstPage(true)));
         }
 

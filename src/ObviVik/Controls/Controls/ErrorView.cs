@@ -57,10 +57,10 @@ namespace ObviVik.Controls.Controls
             VerticalOptions = LayoutOptions.CenterAndExpand;
             Margin = new Thickness(24, 48, 24, 48);
 
-            SetBinding(CanRetryProperty, nameof(CanRetry));
-            SetBinding(RetryCommandProperty, nameof(RetryCommand));
-            SetBinding(TextProperty, "ErrorString");
-            SetBinding(IsVisibleProperty, "HasError");
+            this.SetBinding(CanRetryProperty, nameof(CanRetry));
+            this.SetBinding(RetryCommandProperty, nameof(RetryCommand));
+            this.SetBinding(TextProperty, "ErrorString");
+            this.SetBinding(IsVisibleProperty, "HasError");
 
             _errorLabel = new Label
             {

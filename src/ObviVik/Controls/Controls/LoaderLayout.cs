@@ -32,14 +32,14 @@ namespace ObviVik.Controls.Controls
             nameof(Loader),
             typeof(LoaderComponent),
             typeof(LoaderLayout),
-            mode: BindingMode.OneTime,
+            defaultBindingMode: BindingMode.OneTime,
             propertyChanged: OnLoaderChanged);
 
         public static readonly BindableProperty ContentViewProperty = BindableProperty.Create(
             nameof(ContentView),
             typeof(View),
             typeof(LoaderLayout),
-            mode: BindingMode.OneWay,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnContentViewChanged);
 
         private readonly RefreshView _refreshView;
@@ -169,12 +169,12 @@ namespace ObviVik.Controls.Controls
         {
             if (ContentView != null)
             {
-                // Nested mode shows the content for None or Refreshing; otherwise it shows only
+                // Nested mode shows the content for Normal or Refreshing; otherwise it shows only
                 // for Normal. For example, with state Empty and no nesting, the content is hidden
                 // and the empty view shown.
                 if (HasNestedScrollView)
                 {
-                    ContentView.IsVisible = state == LoaderComponent.LoaderState.None || state == LoaderComponent.LoaderState.Refreshing;
+                    ContentView.IsVisible = state == LoaderComponent.LoaderState.Normal || state == LoaderComponent.LoaderState.Refreshing;
                 }
                 else
                 {

@@ -226,21 +226,21 @@ namespace ObviVik.Controls.Controls
             nameof(Title),
             typeof(Label),
             typeof(NavigationBar),
-            mode: BindingMode.OneWay,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnTitleChanged);
 
         public static readonly BindableProperty IconProperty = BindableProperty.Create(
             nameof(Icon),
             typeof(NavigationIcon),
             typeof(NavigationBar),
-            mode: BindingMode.OneWay,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnIconChanged);
 
         public new static readonly BindableProperty CommandProperty = BindableProperty.Create(
             nameof(Command),
             typeof(ICommand),
             typeof(NavigationBar),
-            mode: BindingMode.OneWay,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnCommandChanged);
 
         public static readonly BindableProperty TextPositionProperty = BindableProperty.Create(
@@ -269,21 +269,21 @@ namespace ObviVik.Controls.Controls
             nameof(Source),
             typeof(ImageSource),
             typeof(NavigationBarButton),
-            mode: BindingMode.OneWay,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnSourceChanged);
 
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(
             nameof(Command),
             typeof(ICommand),
             typeof(NavigationBarButton),
-            mode: BindingMode.OneWay,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnCommandChanged);
 
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(
             nameof(CommandParameter),
             typeof(object),
             typeof(NavigationBarButton),
-            mode: BindingMode.OneWay,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnCommandParameterChanged);
 
         private readonly Image _image;

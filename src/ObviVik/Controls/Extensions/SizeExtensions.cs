@@ -15,7 +15,7 @@ namespace ObviVik.Controls.Extensions
         public static double GetSizeRequest(BindableObject target)
             => (double)target.GetValue(SizeRequestProperty);
 
-        public static void SetSizeRequest(BindableObject target, double value)
+        public static void SetSizeRequest(this BindableObject target, double value)
             => target.SetValue(SizeRequestProperty, value);
 
         private static void OnSizeRequestChanged(BindableObject bindable, object oldValue, object newValue)

@@ -20,7 +20,7 @@ namespace ObviVik.Controls.MarkupExtensions
         public static ICommand GetTap(BindableObject target)
             => (ICommand)target.GetValue(TapProperty);
 
-        public static void SetTap(BindableObject target, ICommand value)
+        public static void SetTap(this BindableObject target, ICommand value)
             => target.SetValue(TapProperty, value);
 
         public static readonly BindableProperty TapParameterProperty =
@@ -34,7 +34,7 @@ namespace ObviVik.Controls.MarkupExtensions
         public static object GetTapParameter(BindableObject target)
             => target.GetValue(TapParameterProperty);
 
-        public static void SetTapParameter(BindableObject target, object value)
+        public static void SetTapParameter(this BindableObject target, object value)
             => target.SetValue(TapParameterProperty, value);
 
         private static void OnTapCommandChanged(BindableObject bindable, object oldValue, object newValue)

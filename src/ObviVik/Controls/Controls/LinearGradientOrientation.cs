@@ -1,0 +1,8 @@
+namespace ObviVik.Controls.Controls
+{
+    public enum LinearGradientOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+}

@@ -1,0 +1,8 @@
+namespace ObviVik.Controls.Controls
+{
+    public enum NavigationBarTextPosition
+    {
+        Center,
+        Left
+    }
+}

@@ -1,0 +1,12 @@
+namespace ObviVik.Controls.Controls
+{
+    public enum NavigationIcon
+    {
+        None,
+        Back,
+        BackWhite,
+        Close,
+        Menu,
+        MenuWhite
+    }
+}

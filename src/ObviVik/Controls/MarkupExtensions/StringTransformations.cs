@@ -1,0 +1,9 @@
+namespace ObviVik.Controls.MarkupExtensions
+{
+    public enum StringTransformations
+    {
+        None,
+        ToLower,
+        ToUpper
+    }
+}

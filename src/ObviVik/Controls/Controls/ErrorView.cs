@@ -77,7 +77,8 @@ namespace ObviVik.Controls.Controls
                 TextColor = Xamarin.Forms.Color.White,
                 FontSize = 15,
                 CornerRadius = 10,
-                Margin = new Thickness(12, 8)
+                Margin = new Thickness(12, 8),
+                IsVisible = false
             };
 
             Children.Add(_errorLabel);

@@ -158,7 +158,7 @@ namespace ObviVik.Controls.Controls
                 // does not flash in a hidden state.
                 if (Loader?.State is { } loaderState)
                 {
-                    newValue.IsVisible = loaderState == LoaderComponent.LoaderState.Normal;
+                    OnStateChanged(loaderState);
                 }
 
                 _grid.Children.Add(newValue);

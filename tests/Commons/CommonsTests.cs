@@ -17,7 +17,7 @@ namespace Tests.Commons
 {
     public class CommonsTests
     {
-        public static async Task Eventually(Func<Task<bool>> condition, int seconds = 10)
+        internal static async Task Eventually(Func<Task<bool>> condition, int seconds = 10)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
             while (!await condition())
@@ -72,16 +72,15 @@ namespace Tests.Commons
 
             throttling.Throttle(() => runs.Enqueue(1));
             throttling.ThrottleAsync(() => { runs.Enqueue(2); return Task.CompletedTask; });
-            await Task.Delay(400);
-            Assert.Equal(new[] { 2 }, runs);
+            await Eventually(() => Task.FromResult(runs.Contains(2)));
 
             throttling.Throttle(() => runs.Enqueue(3));
             throttling.Cancel();
             throttling.Throttle(() => runs.Enqueue(4));
-            await Task.Delay(400);
+            await Task.Delay(300);
             throttling.Restore();
             throttling.Throttle(() => runs.Enqueue(5));
-            await Task.Delay(400);
+            await Eventually(() => Task.FromResult(runs.Contains(5)));
 
             Assert.Equal(new[] { 2, 5 }, runs);
         }

@@ -21,7 +21,7 @@ namespace Tests.Views
             TestStartup.Start();
         }
 
-        public static void Tap(View view) =>
+        internal static void Tap(View view) =>
             view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
 
         [Theory]

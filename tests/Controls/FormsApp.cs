@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Example;
 using FormsPlatform;
 using HttpLibs.Authentications;
 using Microsoft.Extensions.DependencyInjection;
@@ -12,7 +13,6 @@ using ObviVik.Controls.Services;
 using ObviVik.Controls.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
-using Tests.HttpLibs;
 using Xamarin.Forms;
 using Xunit;
 
@@ -49,7 +49,7 @@ namespace Tests.Controls
             {
                 services.AddSingleton<IFirstViewService, FirstViews>();
                 services.AddSingleton<IBurgerMenuViewModel, Menu>();
-                services.AddSingleton<IOAuth2Configuration, TestOAuth2Configuration>();
+                services.AddSingleton<IOAuth2Configuration, TokenServerConfiguration>();
                 services.AddTransient<FirstPage>();
                 services.AddTransient<ParameterPage>();
             });

@@ -91,8 +91,8 @@ namespace Tests.Views
 
             view.BindingContext = new Progress();
             Assert.Same(view.BindingContext, behavior.BindingContext);
-            await Task.Delay(600);
-            Assert.InRange(view.Percent, 0.001f, 0.49f);
+            await Person.Eventually(() => view.Percent > 0);
+            Assert.True(view.Percent < 0.5f);
             await Person.Eventually(() => view.Percent == 0.5f);
             Assert.Equal(SKColors.Lime, Pixel(view, 98, 50));
         }

@@ -13,11 +13,7 @@ namespace Plugin.Media.Abstractions
 {
     public enum PhotoSize
     {
-        Small,
-        Medium,
-        Large,
         Full,
-        Custom,
         MaxWidthHeight
     }
 
@@ -33,14 +29,14 @@ namespace Plugin.Media.Abstractions
 
     public class MediaFile : IDisposable
     {
+        private readonly string _path;
+
         public MediaFile(string path)
         {
-            Path = path;
+            _path = path;
         }
 
-        public string Path { get; }
-
-        public Stream GetStream() => File.OpenRead(Path);
+        public Stream GetStream() => File.OpenRead(_path);
 
         public void Dispose()
         {

@@ -27,8 +27,6 @@ namespace SkiaSharp.Views.Forms
         /// <summary>Device pixels per layout unit.</summary>
         public static float PixelScale { get; set; } = 1;
 
-        public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
-
         /// <summary>The last image drawn, or null.</summary>
         public SKImage Snapshot { get; private set; }
 
@@ -54,7 +52,6 @@ namespace SkiaSharp.Views.Forms
 
         protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e)
         {
-            PaintSurface?.Invoke(this, e);
         }
 
         protected override void OnSizeAllocated(double width, double height)

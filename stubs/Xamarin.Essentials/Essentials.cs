@@ -5,7 +5,8 @@
  *   OBVIVIK_PLATFORM            the device platform (default: Android)
  *   OBVIVIK_PERMISSION_<NAME>   the person's answer to a permission request, e.g. OBVIVIK_PERMISSION_CAMERA=Granted
  *                               (default: Denied)
- * Preferences are kept as JSON in preferences.json in the app's data folder.
+ * Preferences are kept as JSON in preferences.json in the app's data folder, read once and then
+ * kept in memory.
  */
 using System;
 using System.Collections.Generic;
@@ -34,6 +35,8 @@ namespace Xamarin.Essentials
     public static class Preferences
     {
         private static readonly object _lock = new object();
+        private static string _loadedPath;
+        private static Dictionary<string, string> _values;
 
         private static string FilePath => Path.Combine(FileSystem.AppDataDirectory, "preferences.json");
 
@@ -50,13 +53,19 @@ namespace Xamarin.Essentials
         {
             lock (_lock)
             {
+                // The file is read once for each data folder, then kept in memory.
                 var path = FilePath;
-                var values = File.Exists(path)
-                    ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path))
-                    : new Dictionary<string, string>();
-                var result = action(values);
+                if (path != _loadedPath)
+                {
+                    _values = File.Exists(path)
+                        ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path))
+                        : new Dictionary<string, string>();
+                    _loadedPath = path;
+                }
+
+                var result = action(_values);
                 if (save)
-                    File.WriteAllText(path, JsonConvert.SerializeObject(values));
+                    File.WriteAllText(path, JsonConvert.SerializeObject(_values));
                 return result;
             }
         }

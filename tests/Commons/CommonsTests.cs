@@ -86,21 +86,27 @@ namespace Tests.Commons
         }
 
         [Fact]
-        public async Task QueueWorkerHandlesItemsInOrderAndRetriesAFailedOne()
+        public async Task QueueWorkerHandlesItemsInOrderAndRetriesAFailedOrThrowingOne()
         {
             var seen = new ConcurrentQueue<string>();
+            var thrown = new ConcurrentQueue<string>();
             var failures = 2;
+            var throws = 1;
             var worker = new BackgroundQueueWorker<string>(item =>
             {
                 seen.Enqueue(item);
+                if (item == "c" && Interlocked.Decrement(ref throws) == 0)
+                    throw new InvalidOperationException(item);
                 return Task.FromResult(item != "b" || Interlocked.Decrement(ref failures) < 0);
-            });
+            }, (item, ex) => thrown.Enqueue(item + ":" + ex.Message));
 
             foreach (var item in new[] { "a", "b", "c" })
                 worker.Queue(item);
 
-            await Eventually(() => Task.FromResult(seen.Contains("c")));
-            Assert.Equal(new[] { "a", "b", "b", "b", "c" }, seen);
+            // the last item is tried again after its throw without another item being queued
+            await Eventually(() => Task.FromResult(seen.Count == 6));
+            Assert.Equal(new[] { "a", "b", "b", "b", "c", "c" }, seen);
+            Assert.Equal(new[] { "c:c" }, thrown);
         }
 
         [Fact]

@@ -54,10 +54,17 @@ namespace Tests.Commons
 
             // saving waits for a quiet second
             await CommonsTests.Eventually(async () => (await storage.Get<string>("DebugLogService"))?.Contains("four") == true);
-            var restarted = new DebugLogService(LogLevel.Debug, 10, storage);
+            var restarted = new DebugLogService(LogLevel.Debug, 3, storage);
             var read = await restarted.Read();
             Assert.Contains("three", read);
             Assert.Contains("###### start", read);
+
+            // the start line counts: one more line brings the log back to maxLines
+            restarted.Info("five");
+            await CommonsTests.Eventually(async () => (await restarted.Read()).Contains("five"));
+            lines = (await restarted.Read()).Split('\n');
+            Assert.Equal(3, lines.Length);
+            Assert.StartsWith("######", lines[1]);
 
             await restarted.Clear();
             Assert.Equal("", await restarted.Read());

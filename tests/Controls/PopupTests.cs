@@ -42,9 +42,20 @@ namespace Tests.Controls
             Tap("Oui");
             Assert.True(await yes);
 
-            var background = PopupExtensions.ShowPopupWithButtons("t", "m", "a");
+            // a waiting popup stays open on a background tap and answers the button tapped then
+            var background = PopupExtensions.ShowPopupWithButtons("t", "m", ("a", "A"), ("b", "B"));
             await TopPopup.SendBackgroundClicked();
-            Assert.Equal(-1, await background);
+            Assert.False(background.IsCompleted);
+            Tap("b");
+            Assert.Equal("B", await background);
+
+            // hidden without a tap: -1 and false
+            var hidden = PopupExtensions.ShowPopupWithButtons("t", "m", "a");
+            await ((ClassicPopupViewModel)TopPopup.BindingContext).Hide();
+            Assert.Equal(-1, await hidden);
+            var hiddenOk = PopupExtensions.ShowOkCancelPopup("t", "m");
+            await ((ClassicPopupViewModel)TopPopup.BindingContext).Hide();
+            Assert.False(await hiddenOk);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
 

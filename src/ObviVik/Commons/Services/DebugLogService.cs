@@ -82,7 +82,7 @@ namespace ObviVik.Commons.Services
         {
             var logs = await Load();
             logs.Add(text);
-            if (logs.Count > _maxLines)
+            while (logs.Count > _maxLines)
                 logs.RemoveAt(0);
 
             _saveThrottling.ThrottleAsync(async () =>

@@ -61,6 +61,7 @@ namespace ObviVik.Commons.Workers
                     catch (Exception ex)
                     {
                         _onException?.Invoke(item, ex);
+                        _semaphore.Release();
                     }
                 }
             }

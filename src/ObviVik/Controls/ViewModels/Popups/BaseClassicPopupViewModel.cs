@@ -18,7 +18,8 @@ namespace ObviVik.Controls.ViewModels.Popups
 
         private void PopupOnBackgroundClicked(object sender, System.EventArgs e)
         {
-            OnButtonClicked(null);
+            if (IsDismissable)
+                OnButtonClicked(null);
         }
 
         private string _title;

@@ -187,9 +187,13 @@ namespace Tests.HttpLibs
             Assert.Equal("a2", storage.Get().AccessToken);
             Assert.Equal("r2", storage.Get().RefreshToken);
 
+            // concurrent refreshes each send the refresh token that the one before got
+            Assert.Equal(new[] { true, true }, await Task.WhenAll(auth.LoginWithRefreshToken(), auth.LoginWithRefreshToken()));
+            Assert.Equal("r4", storage.Get().RefreshToken);
+
             await auth.Logout();
             Assert.False(auth.CanLoginWithRefreshToken());
-            Assert.Equal(new[] { "token password", "token refresh_token" }, log);
+            Assert.Equal(new[] { "token password", "token refresh_token", "token refresh_token", "token refresh_token" }, log);
         }
 
         [Fact]

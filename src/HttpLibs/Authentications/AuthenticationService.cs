@@ -5,6 +5,7 @@
  * interprets the response; new tokens are stored, and InvalidCredentials clears them. The OAuth2
  * policy calls LoginWithRefreshToken through IAuthenticationService after a 401.
  */
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using HttpLibs.Exceptions;
@@ -19,8 +20,8 @@ namespace HttpLibs.Authentications
         private readonly IUserStorageService _storageService;
         private readonly IOAuth2Configuration _configuration;
         /// <summary>
-        /// Allows one auth request at a time, so concurrent refreshes run one after another and
-        /// each stores its result in turn.
+        /// Allows one auth request at a time, so concurrent refreshes run one after another, each
+        /// sending the refresh token that the one before stored, and each stores its result in turn.
         /// </summary>
         private readonly SemaphoreSlim _mutex = new SemaphoreSlim(1,1);
 
@@ -41,7 +42,7 @@ namespace HttpLibs.Authentications
 
         public async Task<bool> LoginWithCredentials(string login, string password)
         {
-            var result = await ExecuteAuthRequest(_configuration.CreateLoginRequest(login, password), false);
+            var result = await ExecuteAuthRequest(() => _configuration.CreateLoginRequest(login, password), false);
             return result.IsSuccess;
         }
 
@@ -50,7 +51,7 @@ namespace HttpLibs.Authentications
             if (!CanLoginWithRefreshToken())
                 return false;
             
-            var result = await ExecuteAuthRequest(_configuration.CreateRefreshRequest(_storageService.Get()?.RefreshToken), true);
+            var result = await ExecuteAuthRequest(() => _configuration.CreateRefreshRequest(_storageService.Get()?.RefreshToken), true);
             return result.IsSuccess;
         }
 
@@ -60,7 +61,7 @@ namespace HttpLibs.Authentications
             return Task.CompletedTask;
         }
         
-        private async Task<OAuth2AuthResult> ExecuteAuthRequest(RestRequest request, bool withAuthentication)
+        private async Task<OAuth2AuthResult> ExecuteAuthRequest(Func<RestRequest> createRequest, bool withAuthentication)
         {
             await _mutex.WaitAsync();
 
@@ -69,7 +70,7 @@ namespace HttpLibs.Authentications
                 // Because a context is passed, RequestService attaches it as given and does not
                 // apply withAuthentication. CancellationToken.None means the caller cannot cancel
                 // this call.
-                var response = await _requestService.Execute(request, CancellationToken.None, withAuthentication, new Context {{ "auth_request", true }});
+                var response = await _requestService.Execute(createRequest(), CancellationToken.None, withAuthentication, new Context {{ "auth_request", true }});
 
                 var result = _configuration.HandleAuthResult(response);
 

@@ -24,6 +24,7 @@ namespace HttpLibs.Handlers
 
             if (!response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.Unauthorized)
             {
+                response.Dispose();
                 throw new RefreshTokenException();
             }
             

@@ -50,6 +50,12 @@ namespace Tests.Commons
             plain.Execute(null);
             Assert.True(ran);
             Assert.False(plain.CanExecute(null));
+
+            var errors = new ConcurrentQueue<Exception>();
+            ICommand failing = new AsyncCommand(() => throw new InvalidOperationException(), errorHandler: errors.Enqueue);
+            failing.Execute(null);
+            Assert.IsType<InvalidOperationException>(Assert.Single(errors));
+            Assert.True(failing.CanExecute(null));
         }
 
         [Fact]

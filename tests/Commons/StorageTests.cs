@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using ObviVik.Commons.Services;
 using Xunit;
@@ -68,6 +69,18 @@ namespace Tests.Commons
 
             await restarted.Clear();
             Assert.Equal("", await restarted.Read());
+
+            // a read while lines are being added gives whole lines, in order
+            var busy = new DebugLogService(LogLevel.Debug, 1000, storage);
+            for (var i = 0; i < 20000; i++)
+                busy.Info("l" + i);
+            string text;
+            do
+            {
+                text = await busy.Read();
+                var numbers = text.Split('\n').Where(x => x.Contains("] l")).Select(x => int.Parse(x.Split(' ')[2].Substring(1))).ToList();
+                Assert.Equal(Enumerable.Range(numbers.FirstOrDefault(), numbers.Count), numbers);
+            } while (!text.Contains("] l19999 ("));
         }
     }
 }

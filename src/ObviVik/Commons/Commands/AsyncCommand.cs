@@ -32,8 +32,9 @@ namespace ObviVik.Commons.Commands
                     _isExecuting = true;
                     await _execute(parameter);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    (_errorHandler ?? TaskExtensions.DefaultErrorHandler)?.Invoke(ex);
                 }
                 finally
                 {

@@ -65,7 +65,8 @@ namespace ObviVik.Commons.Services
         public async Task Clear()
         {
             _logs = await Load();
-            _logs.Clear();
+            lock (_logs)
+                _logs.Clear();
             _saveThrottling.ThrottleAsync(async () =>
             {
                 await Save("");
@@ -75,19 +76,26 @@ namespace ObviVik.Commons.Services
         public async Task<string> Read()
         {
             var logs = await Load();
-            return string.Join("\n", logs);
+            lock (logs)
+                return string.Join("\n", logs);
         }
 
         private async Task<bool> AddToLog(string text)
         {
             var logs = await Load();
-            logs.Add(text);
-            while (logs.Count > _maxLines)
-                logs.RemoveAt(0);
+            lock (logs)
+            {
+                logs.Add(text);
+                while (logs.Count > _maxLines)
+                    logs.RemoveAt(0);
+            }
 
             _saveThrottling.ThrottleAsync(async () =>
             {
-                await Save(string.Join("\n", logs));
+                string raw;
+                lock (logs)
+                    raw = string.Join("\n", logs);
+                await Save(raw);
             });
 
             return true;

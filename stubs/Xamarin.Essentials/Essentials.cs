@@ -5,7 +5,8 @@
  *   OBVIVIK_PLATFORM            the device platform (default: Android)
  *   OBVIVIK_PERMISSION_<NAME>   the person's answer to a permission request, e.g. OBVIVIK_PERMISSION_CAMERA=Granted
  *                               (default: Denied)
- * Preferences are kept as JSON in preferences.json in the app's data folder, read once and then
+ * SecureStorage stands in for the device's keystore or keychain, which is not rebuilt: its values
+ * are kept unencrypted as JSON in securestorage.json in the app's data folder, read once and then
  * kept in memory.
  */
 using System;
@@ -32,22 +33,20 @@ namespace Xamarin.Essentials
         }
     }
 
-    public static class Preferences
+    public static class SecureStorage
     {
         private static readonly object _lock = new object();
         private static string _loadedPath;
         private static Dictionary<string, string> _values;
 
-        private static string FilePath => Path.Combine(FileSystem.AppDataDirectory, "preferences.json");
+        private static string FilePath => Path.Combine(FileSystem.AppDataDirectory, "securestorage.json");
 
-        public static string Get(string key, string defaultValue) =>
-            Edit(values => values.TryGetValue(key, out var value) ? value : defaultValue, false);
+        public static Task<string> GetAsync(string key) =>
+            Task.FromResult(Edit(values => values.TryGetValue(key, out var value) ? value : null, false));
 
-        public static void Set(string key, string value) => Edit(values => values[key] = value, true);
+        public static Task SetAsync(string key, string value) => Task.FromResult(Edit(values => values[key] = value, true));
 
-        public static bool ContainsKey(string key) => Edit(values => values.ContainsKey(key), false);
-
-        public static void Remove(string key) => Edit(values => values.Remove(key), true);
+        public static bool Remove(string key) => Edit(values => values.Remove(key), true);
 
         private static T Edit<T>(Func<Dictionary<string, string>, T> action, bool save)
         {

@@ -73,7 +73,7 @@ namespace Tests.Controls
         }
 
         [Fact]
-        public void TokenStorageKeepsTheRecordInPreferencesAndReadsAnUnreadableOneAsNull()
+        public void TokenStorageKeepsTheRecordInSecureStorageAndReadsAnUnreadableOneAsNull()
         {
             var storage = new TokenStorageService();
             storage.Store(new StorageModel { AccessToken = "a", RefreshToken = "r", ExpireDate = new DateTime(2030, 1, 2) });
@@ -82,7 +82,8 @@ namespace Tests.Controls
             Assert.Equal("r", new TokenStorageService().Get().RefreshToken);
             Assert.Equal(new DateTime(2030, 1, 2), storage.Get().ExpireDate);
 
-            Preferences.Set("TokenStorageKey", "{not json");
+            Assert.Contains("\"RefreshToken\":\"r\"", SecureStorage.GetAsync("TokenStorageKey").Result);
+            SecureStorage.SetAsync("TokenStorageKey", "{not json").Wait();
             Assert.True(storage.Has());
             Assert.Null(storage.Get());
 

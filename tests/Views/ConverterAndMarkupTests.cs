@@ -119,6 +119,7 @@ namespace Tests.Views
             Assert.Equal("1 POMME", Convert(converter, 1));
             Assert.Equal("3 POMMES", Convert(converter, 3L));
             Assert.Throws<ArgumentException>(() => Convert(converter, new object()));
+            Assert.Null(Convert(converter, null));
             Assert.Equal("tout", StringTransformations.ToLower.Apply("TOUT"));
 
             var view = new Label().FillAndExpand();

@@ -60,6 +60,7 @@ namespace Tests.Views
         {
             var check = Drawn(new CheckView());
             Assert.Equal(SKColors.Blue, Pixel(check, 50, 25));
+            Assert.Equal(SKColors.Blue, Pixel(check, 2, 50));
             Assert.Equal(SKColors.White, Pixel(check, 36, 57));
             Assert.Equal(SKColors.Empty, Pixel(check, 3, 3));
 
@@ -95,6 +96,13 @@ namespace Tests.Views
             Assert.True(view.Percent < 0.5f);
             await Person.Eventually(() => view.Percent == 0.5f);
             Assert.Equal(SKColors.Lime, Pixel(view, 98, 50));
+
+            // a value set before the behavior is attached is animated to once it is
+            var preset = new AnimatePercentageBehavior { Percentage = 0.25f };
+            view.Behaviors.Add(preset);
+            await Person.Eventually(() => view.Percent == 0.25f);
+            view.Behaviors.Remove(preset);
+            preset.Percentage = 1;
         }
     }
 }

@@ -21,10 +21,20 @@ namespace ObviVik.Controls.Controls
             set => SetValue(PercentageProperty, value);
         }
 
+        protected override void OnAttachedTo(FillableCircleView bindable)
+        {
+            base.OnAttachedTo(bindable);
+            OnPercentageChanged(Percentage);
+        }
+
         private void OnPercentageChanged(float value)
         {
-            var animation = new Animation((x) => AssociatedObject.Percent = (float)x, 0, value, Easing.CubicInOut);
-            AssociatedObject.Animate(_name, animation, length: 2500);
+            var view = AssociatedObject;
+            if (view == null)
+                return;
+
+            var animation = new Animation((x) => view.Percent = (float)x, 0, value, Easing.CubicInOut);
+            view.Animate(_name, animation, length: 2500);
         }
 
         private static void OnPercentageChanged(BindableObject bindable, object oldValue, object newValue)

@@ -67,7 +67,7 @@ namespace ObviVik.Controls.Controls
             {
                 using (var path = new SKPath())
                 {
-                    var border = new SKPaint
+                    using var border = new SKPaint
                     {
                         Style = SKPaintStyle.Stroke,
                         StrokeWidth = BorderSize,
@@ -78,13 +78,13 @@ namespace ObviVik.Controls.Controls
                     var rect = new SKRect(cx - radius + (BorderSize / 2f), cy - radius + (BorderSize / 2f),
                         cx + radius - (BorderSize / 2f), cy + radius - (BorderSize / 2f));
 
-                    path.AddArc(rect, -90, 180);
+                    path.AddArc(rect, -90, 360);
 
                     canvas.DrawPath(path, border);
                 }
             }
 
-            var background = new SKPaint
+            using var background = new SKPaint
             {
                 Style = SKPaintStyle.Fill,
                 Color = CheckBackgroundColor.ToSKColor(),
@@ -93,7 +93,7 @@ namespace ObviVik.Controls.Controls
 
             canvas.DrawCircle(cx, cy, radius - BorderSize, background);
 
-            var checkPaint = new SKPaint
+            using var checkPaint = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = CheckColor.ToSKColor(),

@@ -37,6 +37,9 @@ namespace ObviVik.Controls.MarkupExtensions
 
             public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             {
+                if (value == null)
+                    return null;
+
                 if (CanChangeType(value, typeof(int)))
                 {
                     var o = System.Convert.ToInt32(value) > 1 ? _plural.TranslateFromFrToCurrentLocale() : _singular.TranslateFromFrToCurrentLocale();

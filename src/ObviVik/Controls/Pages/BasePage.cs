@@ -16,6 +16,7 @@ namespace ObviVik.Controls.Pages
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            SafeArea.Subscribe(this);
             var viewModel = BindingContext as BaseViewModel;
             if (viewModel != null)
             {

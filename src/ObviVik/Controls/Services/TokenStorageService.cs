@@ -12,17 +12,17 @@ namespace ObviVik.Controls.Services
         public void Store(StorageModel detail)
         {
             var json = JsonConvert.SerializeObject(detail);
-            Preferences.Set(KEY, json);
+            SecureStorage.SetAsync(KEY, json).GetAwaiter().GetResult();
         }
 
         public bool Has()
         {
-            return Preferences.ContainsKey(KEY);
+            return SecureStorage.GetAsync(KEY).GetAwaiter().GetResult() != null;
         }
 
         public StorageModel Get()
         {
-            var json = Preferences.Get(KEY, null);
+            var json = SecureStorage.GetAsync(KEY).GetAwaiter().GetResult();
             if (json == null) return null;
 
             try
@@ -37,7 +37,7 @@ namespace ObviVik.Controls.Services
 
         public void Delete()
         {
-            Preferences.Remove(KEY);
+            SecureStorage.Remove(KEY);
         }
     }
 }

@@ -20,6 +20,8 @@ namespace ObviVik.Controls.Pages.Popups
         {
             base.OnAppearing();
 
+            SafeArea.Subscribe(this);
+
             if(BindingContext is BaseViewModel viewModel)
             {
                 viewModel.Page = this;

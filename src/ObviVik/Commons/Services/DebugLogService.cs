@@ -92,10 +92,7 @@ namespace ObviVik.Commons.Services
 
             _saveThrottling.ThrottleAsync(async () =>
             {
-                string raw;
-                lock (logs)
-                    raw = string.Join("\n", logs);
-                await Save(raw);
+                await Save(await Read());
             });
 
             return true;

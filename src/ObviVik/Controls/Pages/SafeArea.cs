@@ -9,6 +9,7 @@ namespace ObviVik.Controls.Pages
         {
             if (DeviceInfo.Platform == DevicePlatform.iOS)
             {
+                page.PropertyChanged -= OnPropertyChanged;
                 page.PropertyChanged += OnPropertyChanged;
             }
             else

@@ -9,7 +9,7 @@ namespace ObviVik.Controls.Converters
   {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      return NumberExtensions.InPercentageBounds((float) System.Convert.ToInt32(value) / 100f);
+      return NumberExtensions.InPercentageBounds(System.Convert.ToInt32(value) / 100f);
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -11,8 +11,8 @@ namespace ObviVik.Controls.Converters
     {
       var str = (bool) value ? "oui".TranslateFromFrToCurrentLocale() : "non".TranslateFromFrToCurrentLocale();
       if (parameter is string format)
-        return (object) string.Format(format, (object) str);
-      return (object) str;
+        return string.Format(format, str);
+      return str;
     }
 
     public object ConvertBack(

@@ -13,15 +13,15 @@ namespace ObviVik.Controls.Converters
         throw new ArgumentException("Expecting a TimeSpan", nameof(value));
       var totalSeconds = (long)timeSpan.TotalSeconds;
       if (totalSeconds < 60L)
-        return string.Format("{0:%s} sec".TranslateFromFrToCurrentLocale(), (object)timeSpan);
+        return string.Format("{0:%s} sec".TranslateFromFrToCurrentLocale(), timeSpan);
       if (totalSeconds < 3600L)
-        return string.Format("{0:%m} min".TranslateFromFrToCurrentLocale(), (object)timeSpan);
+        return string.Format("{0:%m} min".TranslateFromFrToCurrentLocale(), timeSpan);
       var totalHours = (int)timeSpan.TotalHours;
       var minutes = timeSpan.Minutes;
       return parameter is string str && str == "compact"
-        ? string.Format("{0}h{1}".TranslateFromFrToCurrentLocale(), (object)totalHours, (object)minutes)
-        : string.Format("{0}h{1}min".TranslateFromFrToCurrentLocale(), (object)totalHours,
-          (object)minutes);
+        ? string.Format("{0}h{1}".TranslateFromFrToCurrentLocale(), totalHours, minutes)
+        : string.Format("{0}h{1}min".TranslateFromFrToCurrentLocale(), totalHours,
+          minutes);
     }
 
     public object ConvertBack(

@@ -11,20 +11,20 @@ namespace ObviVik.Controls.Converters
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
       _value = (int) value;
-      var num = (int) parameter;
-      return (object) (_value & num);
+      var flag = (int) parameter;
+      return _value & flag;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      var num1 = (int) parameter;
-      if (value is bool flag && flag)
+      var flag = (int) parameter;
+      if (value is bool isChecked && isChecked)
       {
-        _value |= num1;
+        _value |= flag;
         return Enum.ToObject(parameter.GetType(), _value);
       }
 
-      _value ^= num1;
+      _value ^= flag;
       return Enum.ToObject(parameter.GetType(), _value);
     }
   }

@@ -40,7 +40,7 @@ namespace ObviVik.Controls.Errors
           "warning"
         }
       };
-            Crashes.TrackError(ex, (IDictionary<string, string>)properties);
+            Crashes.TrackError(ex, properties);
         }
 
         public static void Error(
@@ -76,7 +76,7 @@ namespace ObviVik.Controls.Errors
           "error"
         }
       };
-            Crashes.TrackError(ex, (IDictionary<string, string>)properties);
+            Crashes.TrackError(ex, properties);
         }
     }
 }

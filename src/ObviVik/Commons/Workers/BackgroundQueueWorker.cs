@@ -48,7 +48,6 @@ namespace ObviVik.Commons.Workers
 
                             if (success)
                             {
-                                TWorkItem _;
                                 _waitingQueue.TryDequeue(out _);
                             }
                             else

@@ -39,8 +39,8 @@ namespace ObviVik.Controls.Controls
 
         private static void OnPercentageChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var v = (AnimatePercentageBehavior)bindable;
-            v.OnPercentageChanged((float)newValue);
+            var behavior = (AnimatePercentageBehavior)bindable;
+            behavior.OnPercentageChanged((float)newValue);
         }
     }
 }

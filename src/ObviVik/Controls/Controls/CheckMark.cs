@@ -71,15 +71,15 @@ namespace ObviVik.Controls.Controls
                 IsAntialias = true
             })
             {
-                var top = imageInfo.Width / 4f;
-                var left = imageInfo.Height / 2f; ;
+                var left = imageInfo.Width / 4f;
+                var top = imageInfo.Height / 2f;
 
                 var diameter = (imageInfo.Width / 6f);
 
-                var innerCircleRight = top + diameter;
-                var innerCircleBottom = left + diameter;
+                var innerCircleRight = left + diameter;
+                var innerCircleBottom = top + diameter;
 
-                canvas.DrawLine(top, left, innerCircleRight, innerCircleBottom, strokePaint);
+                canvas.DrawLine(left, top, innerCircleRight, innerCircleBottom, strokePaint);
 
                 if (!styled)
                 {

@@ -87,20 +87,20 @@ namespace ObviVik.Controls.Controls
 
         private static void OnCanRetryChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var v = (ErrorView)bindable;
-            v._retryButton.IsVisible = (bool)newValue;
+            var view = (ErrorView)bindable;
+            view._retryButton.IsVisible = (bool)newValue;
         }
 
         private static void OnRetryCommandChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var v = (ErrorView)bindable;
-            v._retryButton.Command = (ICommand)newValue;
+            var view = (ErrorView)bindable;
+            view._retryButton.Command = (ICommand)newValue;
         }
 
         private static void OnTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var v = (ErrorView)bindable;
-            v._errorLabel.Text = (string)newValue;
+            var view = (ErrorView)bindable;
+            view._errorLabel.Text = (string)newValue;
         }
     }
 }

@@ -78,7 +78,7 @@ namespace ObviVik.Controls.Extensions
 
         private static Task Show(ClassicPopupViewModel popup, bool waitForResult)
         {
-            return waitForResult ? popup.ShowAndWaitForResult(true) as Task : popup.Show(true);
+            return waitForResult ? popup.ShowAndWaitForResult(true) : popup.Show(true);
         }
 
         public static Task HideIfCreated(this Lazy<ClassicPopupViewModel> popup)

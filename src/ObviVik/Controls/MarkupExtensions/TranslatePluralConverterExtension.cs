@@ -42,10 +42,10 @@ namespace ObviVik.Controls.MarkupExtensions
 
                 if (CanChangeType(value, typeof(int)))
                 {
-                    var o = System.Convert.ToInt32(value) > 1 ? _plural.TranslateFromFrToCurrentLocale() : _singular.TranslateFromFrToCurrentLocale();
-                    o = string.Format(o, value);
+                    var text = System.Convert.ToInt32(value) > 1 ? _plural.TranslateFromFrToCurrentLocale() : _singular.TranslateFromFrToCurrentLocale();
+                    text = string.Format(text, value);
 
-                    return _transformation.Apply(o);
+                    return _transformation.Apply(text);
                 }
                 else
                 {

@@ -81,9 +81,7 @@ namespace ObviVik.Controls.ViewModels.Popups
             IsDismissable = false;
 
             await Show(animated);
-            var result = await _tcs.Task;
-
-            return result;
+            return await _tcs.Task;
         }
 
         private bool _isShown;

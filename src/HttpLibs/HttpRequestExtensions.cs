@@ -9,6 +9,7 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
+using HttpLibs.Authentications;
 using Newtonsoft.Json;
 using Polly;
 
@@ -18,12 +19,12 @@ namespace HttpLibs
     {
         public static bool IsNoAuth(this HttpRequestMessage request)
         {
-            return request.GetPolicyExecutionContext().ContainsKey("disable_auth");
+            return request.GetPolicyExecutionContext().ContainsKey(AuthenticationConstants.DISABLE_AUTH_KEY);
         }
         
         public static bool IsAuthenticationRequest(this HttpRequestMessage request)
         {
-            return request.GetPolicyExecutionContext().ContainsKey("auth_request");
+            return request.GetPolicyExecutionContext().ContainsKey(AuthenticationConstants.AUTH_REQUEST_KEY);
         }
         
         /// <summary>

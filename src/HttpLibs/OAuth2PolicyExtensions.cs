@@ -50,7 +50,7 @@ namespace HttpLibs
                     {
                         // Requests tagged as auth requests skip the refresh call, so a refresh can
                         // never start another refresh; the one retry still happens.
-                        if (context.ContainsKey("auth_request"))
+                        if (context.ContainsKey(AuthenticationConstants.AUTH_REQUEST_KEY))
                         {
                             return;
                         }

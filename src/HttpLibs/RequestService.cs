@@ -6,6 +6,7 @@
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using HttpLibs.Authentications;
 using HttpLibs.Rests;
 using Polly;
 
@@ -13,12 +14,12 @@ namespace HttpLibs
 {
     public class RequestService : IRequestService
     {
-        private readonly IHttpClientFactory _client;
+        private readonly IHttpClientFactory _httpClientFactory;
         private readonly string _httpClientName;
 
-        public RequestService(IHttpClientFactory client, string httpClientName)
+        public RequestService(IHttpClientFactory httpClientFactory, string httpClientName)
         {
-            _client = client;
+            _httpClientFactory = httpClientFactory;
             _httpClientName = httpClientName;
         }
 
@@ -28,13 +29,13 @@ namespace HttpLibs
             // applied to it; AuthenticationService relies on this to tag its calls with
             // auth_request.
             if (!withAuthentication && context == null)
-                context = new Context { { "disable_auth", true } };
+                context = new Context { { AuthenticationConstants.DISABLE_AUTH_KEY, true } };
 
             HttpRequestMessage message = request.Create();
             if (context != null)
                 message.SetPolicyExecutionContext(context);
 
-            return await RestResponse.From(await _client.CreateClient(_httpClientName).SendAsync(message, ct));
+            return await RestResponse.From(await _httpClientFactory.CreateClient(_httpClientName).SendAsync(message, ct));
         }
         
         /// <summary>
@@ -46,13 +47,13 @@ namespace HttpLibs
             Context context = null;
             
             if (!withAuthentication)
-                context = new Context { { "disable_auth", true } };
+                context = new Context { { AuthenticationConstants.DISABLE_AUTH_KEY, true } };
 
             HttpRequestMessage message = request.Create();
             if (context != null)
                 message.SetPolicyExecutionContext(context);
 
-            return await RestResponse<T>.From(await _client.CreateClient(_httpClientName).SendAsync(message, ct));
+            return await RestResponse<T>.From(await _httpClientFactory.CreateClient(_httpClientName).SendAsync(message, ct));
         }
     }
 }

@@ -1,6 +1,5 @@
 /*
- * Policy context keys; the other files write these strings out literally, so both places must
- * change together.
+ * Policy context keys, shared by the request service, the handlers and the OAuth2 policy.
  */
 namespace HttpLibs.Authentications
 {

@@ -70,7 +70,7 @@ namespace HttpLibs.Authentications
                 // Because a context is passed, RequestService attaches it as given and does not
                 // apply withAuthentication. CancellationToken.None means the caller cannot cancel
                 // this call.
-                var response = await _requestService.Execute(createRequest(), CancellationToken.None, withAuthentication, new Context {{ "auth_request", true }});
+                var response = await _requestService.Execute(createRequest(), CancellationToken.None, withAuthentication, new Context {{ AuthenticationConstants.AUTH_REQUEST_KEY, true }});
 
                 var result = _configuration.HandleAuthResult(response);
 

@@ -140,7 +140,7 @@ namespace HttpLibs.Handlers
             return new AccessDataException(AccessDataException.ErrorType.Unknown, ex);
         }
 
-        private static bool AnyToDescendant(Exception baseEx, Func<Exception, bool> action)
+        private static bool AnyToDescendant(Exception baseEx, Func<Exception, bool> predicate)
         {
             // ReSharper disable once TooWideLocalVariableScope
             Exception exCursor = baseEx;
@@ -149,7 +149,7 @@ namespace HttpLibs.Handlers
             // are not visited.
             while (exCursor != null)
             {
-                if (action.Invoke(exCursor))
+                if (predicate.Invoke(exCursor))
                     return true;
 
                 exCursor = exCursor.InnerException;
